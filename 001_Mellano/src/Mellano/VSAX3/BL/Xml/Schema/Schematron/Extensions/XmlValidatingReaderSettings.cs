@@ -1,0 +1,243 @@
+using System.Xml.Xsl;
+using Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions;
+
+namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using System.Text;
+    using System.Xml;
+    using System.Xml.Schema;
+    using System.Xml.Serialization;
+    using System.Xml.Xsl;
+    using Mellano.VSAX3.Contract.Xml.Schema.Schematron;
+    using Exception = System.Exception;
+    using XmlSchemaValidationException = Mellano.VSAX3.BL.Xml.Schema.XmlSchemaValidationException;
+
+    static class SerializeSchematronErrors
+    {
+        /// <summary>
+        /// Returns null when the root element cannot be cast to T; malformed XML throws.
+        /// </summary>
+        public static T ParseXmlErrors<T>(Stream pXmlStream) where T : class
+        {
+            T serializableErrors;
+            var xmlReaderSettings = new XmlReaderSettings {ConformanceLevel = ConformanceLevel.Document};
+            using (var xr = XmlReader.Create(pXmlStream, xmlReaderSettings))
+            {
+                var ser = new XmlSerializer(typeof(T));
+                serializableErrors = ser.Deserialize(xr) as T;
+            }
+
+            return serializableErrors;
+        }
+    }
+
+    public sealed class ValidationEventArgs : Mellano.VSAX3.BL.Xml.Schema.ValidationEventArgs
+    {
+        public ValidationEventArgs(XmlSeverityType severity, XmlSchemaValidationException exception)
+            : base(severity, exception)
+        {
+            Initialize();
+        }
+
+        public ValidationEventArgs(XmlSeverityType severity, String message, XmlSchemaValidationException exception)
+            : base(severity, message, exception)
+        {
+            Initialize();
+        }
+
+        public ValidationEventArgs(XmlSeverityType severity, String message)
+            : base(severity, message)
+        {
+            Initialize();
+        }
+
+        /// <summary>
+        /// Sets all extra fields to empty strings so consumers never see null for them.
+        /// </summary>
+        private void Initialize()
+        {
+            IdDocName = string.Empty;
+            IdDocValue = string.Empty;
+            ErrorCode = string.Empty;
+            CriticalCode = string.Empty;
+        }
+
+        public String IdDocName { get; set; }
+        public String IdDocValue { get; set; }
+        public String ErrorCode { get; set; }
+        public String CriticalCode { get; set; }
+    }
+
+    /// <summary>
+    /// After ordinary XSD validation reaches EOF, runs each schema's embedded rule set as XSLT over
+    /// the same stream and reports its findings.
+    /// </summary>
+    public class XmlValidatingReader : Mellano.VSAX3.BL.Xml.Schema.XmlValidatingReader
+    {
+        protected readonly Stream XmlContent;
+        protected readonly XmlValidatingReaderSettings Settings;
+
+        public XmlValidatingReader(Uri content, XmlValidatingReaderSettings settings)
+            : this(File.OpenRead(content.LocalPath), settings)
+        {
+            // Only the stream opened here from a path or string is owned and closed by this
+            // reader; a caller's stream stays open unless CloseInput is set.
+            Settings.CloseInput = true;
+        }
+
+        public XmlValidatingReader(String content, Encoding encoding, XmlValidatingReaderSettings settings)
+            : this(new MemoryStream(encoding.GetBytes(content)), settings)
+        {
+            Settings.CloseInput = true;
+        }
+
+        public XmlValidatingReader(Stream content, XmlValidatingReaderSettings settings)
+            : this(XmlReader.Create(content), settings)
+        {
+            XmlContent = content;
+        }
+
+        XmlValidatingReader(XmlReader xmlReader, XmlValidatingReaderSettings settings)
+            : base(xmlReader, settings)
+        {
+            // The settings are cloned shallowly, so the XsltArgumentList, resolver and event
+            // subscribers stay shared with the caller.
+            Settings = settings.Clone() as XmlValidatingReaderSettings;
+        }
+
+        public override bool Read()
+        {
+            bool read = base.Read();
+            // ValidateLogic runs when EOF is seen after a read; it needs the whole stream, which
+            // it rereads from the start.
+            if (EOF)
+                ValidateLogic();
+            return read;
+        }
+
+        public void ValidateLogic()
+        {
+            // Only schemas that declare both the rule namespace and the extension-function
+            // namespace are run as rule sets.
+            var schematronSchemas = Settings.Settings.Schemas.Schemas()
+                .Cast<XmlSchema>()
+                .Where(HasLogicControl);
+
+            foreach (var schema in schematronSchemas)
+                using (var xslTargetStream = new MemoryStream())
+                {
+                    var lc = 0;
+                    // The rule set output carries no position, so every rule error is reported at
+                    // the document's first content node.
+                    var lp = 0; //Схематрон хуёвый, обработка слетает на самом первом элементе - запоминаем позицию для его обработки
+                    VErrors oSchErrs; //Результат обработки схематрона в объектном виде
+
+                    using (var xslSource = SchSchemaService.CreateFrom(schema, Settings.XsltSettings))
+                    using (var target = new XmlTextReader(xslSource))
+                    {
+                        // Rewinding is required because the outer reader has already consumed the
+                        // stream; a non-seekable stream throws here.
+                        XmlContent.Position = 0;
+                        var xmlValidatingReader = new CancellableXmlValidatingReader(XmlContent, Settings);
+                        var xsl = new XslCompiledTransform();
+                        var errcounter = 0;
+                        // Each xsl:message counts as one error; when the count reaches a non-zero
+                        // ErrorsLimit the throw stops the transform, so a limit of 0 means no
+                        // limit.
+                        System.Xml.Xsl.XsltMessageEncounteredEventHandler methodName = delegate
+                                                                                           {
+                                                                                               if (Settings.ShouldCancel()) throw new Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions.ValidationCancelledException("Произошла остановка программы по требованию администратора.");
+                                                                                               if (errcounter == Settings.ErrorsLimit && Settings.ErrorsLimit != 0)
+                                                                                               { throw new Exception(); }
+                                                                                               errcounter++;
+                                                                                           };
+                        // The handler is added to the shared argument list on every pass and never
+                        // removed, so handlers pile up across schemas and repeated calls.
+                        Settings.XsltArgumentList.XsltMessageEncountered += methodName;
+                        xsl.Load(target, Settings.XsltSettings, Settings.XmlUrlResolver);
+
+                        xmlValidatingReader.MoveToContent();
+                        lc = xmlValidatingReader.LineNumber;
+                        lp = xmlValidatingReader.LinePosition;
+
+                        using (var resultWriter = XmlWriter.Create(xslTargetStream, new XmlWriterSettings()))
+                        {
+                            resultWriter.WriteStartElement("Errors");
+                            // Cancellation and the limit stop the transform by throwing;
+                            // swallowing it keeps the partial output, and the Errors element is
+                            // still closed so the result stays well formed.
+                            try
+                            {
+                                xsl.Transform(xmlValidatingReader, Settings.XsltArgumentList, resultWriter);
+                            }
+                            catch (Exception)
+                            { }
+
+                            resultWriter.WriteEndElement();
+                        }
+
+                        xslTargetStream.Position = 0;
+                        new StreamReader(xslTargetStream).ReadToEnd();
+                        xslTargetStream.Position = 0;
+
+                        GC.Collect();
+                    }
+                    oSchErrs = SerializeSchematronErrors.ParseXmlErrors<VErrors>(xslTargetStream);
+                    // Returning here skips any remaining rule schemas, not just the current one.
+                    if (oSchErrs == null) return;
+                    if (oSchErrs.Errors == null) return;
+
+                    foreach (var err in oSchErrs.Errors)
+                    {
+                        XmlSchemaValidationException schematronEx = new XmlSchemaValidationException(err.Text, null, lc, lp, err.Name, err.Value, err.XPath);
+
+                        ValidationEventArgs eventArgs = new ValidationEventArgs(XmlSeverityType.Error, schematronEx) { CriticalCode = err.CriticalCode, ErrorCode = err.ErrorCode, IdDocName = err.IdDocName, IdDocValue = err.IdDocValue };
+                        Settings.OnValidationError(this, eventArgs);
+                    }
+                }
+        } 
+
+
+        /// <summary>
+        /// Both namespaces must be declared on the schema itself; declaring only one is not enough.
+        /// </summary>
+        private static bool HasLogicControl(XmlSchemaObject schema)
+        {
+            var found1 = false;
+            var found2 = false;
+            foreach (var ns in schema.Namespaces.ToArray())
+            {
+                if (ns.Namespace == "http://purl.oclc.org/dsdl/schematron")
+                {
+                    found1 = true; //встретился namespace схематрона
+                    continue;
+                }
+                   
+                if (ns.Namespace == "http://www.evreniaware.ru/schematron-extensions")
+                {
+                    found2 = true; //встретился namespace наших функций
+                    continue;
+                }
+            }
+
+            return found1 && found2;
+        }
+
+        public new void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // The stream is closed only when this reader owns it and CloseInput is set.
+            if (disposing && XmlContent != null && Settings.CloseInput)
+                XmlContent.Close();
+            base.Dispose(disposing);
+        }
+    }
+}
