@@ -76,7 +76,7 @@ namespace testxml
                 settings.Schemas = schemas;
 
                 MellanoXmlValidatorSettings validatorSettings = new MellanoXmlValidatorSettings()
-                { ValidatingType = EValidateType.None, ErrorsLimit = ErrorsLimit, Settings = settings };
+                { ValidatingType = EValidateType.FormatAndLogic, ErrorsLimit = ErrorsLimit, Settings = settings };
 
                 if (XmlCatalogFunctions.Length > 0)
                 {

@@ -296,7 +296,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                 };
                 var extensionObjects = new Tuple<string, object>(
                                         "http://www.evreniaware.ru/schematron-extensions", extensionObject);
-                var xmlValidatingReaderSettings = new XmlValidatingReaderSettings(extensionObjects)
+                var xmlValidatingReaderSettings = new Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions.XmlValidatingReaderSettings(extensionObjects)
                 {
                     Settings = _settings.Settings,
                     ErrorsLimit = _settings.ErrorsLimit,
