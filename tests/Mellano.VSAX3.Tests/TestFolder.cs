@@ -14,6 +14,7 @@ namespace Mellano.VSAX3.Tests
     {
         public static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
         public static readonly Assembly TestXml = typeof(testxml.MyEvreniaFunctions).Assembly;
+        public static readonly Assembly StaticTest = Assembly.Load("StaticTest");
 
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "vsax3-tests", Guid.NewGuid().ToString("N"));
 

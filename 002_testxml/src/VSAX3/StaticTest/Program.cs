@@ -34,7 +34,7 @@ namespace VSAX3.StaticTest
                 XmlSchemaSet xsdcol = new XmlSchemaSet();
                 xsdcol.Add("", pathSchema);                               
                 MellanoXmlValidatingReader vr = new MellanoXmlValidatingReader();
-                vr.ValidatingType = Mode ? EVsaxValidateType.FOFF: EVsaxValidateType.SIAS;
+                vr.ValidatingType = Mode ? EVsaxValidateType.SaxSchematronUsch: EVsaxValidateType.MellanoSax;
                 vr.ErrorCounter = countEr;
                 IXmlValidatingReader ivr = vr as IXmlValidatingReader;
                 ivr.Validate(instream, Path.GetFileName(pathTsest), xsdcol);
