@@ -142,5 +142,4 @@
   <xsl:template match="sch:value-of" mode="text">
     <axsl:value-of select="{@select}"/>
   </xsl:template>
-
 </xsl:stylesheet>
