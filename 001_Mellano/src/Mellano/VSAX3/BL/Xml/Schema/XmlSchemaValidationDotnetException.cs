@@ -12,16 +12,15 @@ namespace Mellano.VSAX3.BL.Xml.Schema
     {
         private static readonly Type ResType = typeof(System.Xml.XmlReader).Assembly.GetType("System.Xml.Res");
 
-        private static FieldInfo[] Constants
-        {
-            get
-            {
-                return ResType == null
-                    ? new FieldInfo[0]
-                    : ResType.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-                        .Where(f => f.IsLiteral && f.FieldType == typeof(String)).ToArray();
-            }
-        }
+        private static readonly FieldInfo[] Constants = ResType == null
+            ? new FieldInfo[0]
+            : ResType.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(f => f.IsLiteral && f.FieldType == typeof(String)).ToArray();
+
+        private static readonly MethodInfo GetString = ResType == null
+            ? null
+            : ResType.GetMethod("GetString", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic,
+                null, new[] { typeof(String) }, null);
 
         ///<summary>
         ///Ключ ресурса (например Sch_EnumerationConstraintFailed) по ключу или тексту сообщения;
@@ -40,10 +39,8 @@ namespace Mellano.VSAX3.BL.Xml.Schema
         {
             var field = Constants.FirstOrDefault(f => f.Name == resName);
             if (field == null) return null;
-            var getString = ResType.GetMethod("GetString", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic,
-                null, new[] { typeof(String) }, null);
             var value = (String)field.GetRawConstantValue();
-            return getString != null ? (String)getString.Invoke(null, new object[] { value }) : value;
+            return GetString != null ? (String)GetString.Invoke(null, new object[] { value }) : value;
         }
     }
 }
