@@ -52,6 +52,13 @@ namespace Mellano.VSAX3.Tests
 
             var missing = Assert.Throws<Exception>(() => validator.ValidateUri(folder.FilePath("none.xml"), Schema));
             Assert.Equal("Неверно указан путь к xml-файлу.", missing.Message);
+            missing = Assert.Throws<Exception>(() => validator.ValidateUri(folder.FilePath("good.xml"), folder.FilePath("нет/schema.xsd")));
+            Assert.Equal("Неверно указан путь к xsd-схеме.", missing.Message);
+
+            Directory.SetCurrentDirectory(TestFolder.Data);
+            Assert.Equal("0", Protocol(validator.ValidateUri(folder.FilePath("good.xml"), "schema.xsd")).GetAttribute("КолОш"));
+            Directory.SetCurrentDirectory(folder.Dir);
+            Assert.Equal("0", Protocol(validator.ValidateUri("good.xml", Schema)).GetAttribute("КолОш"));
         }
 
         [Fact]
@@ -79,6 +86,11 @@ namespace Mellano.VSAX3.Tests
             var wrong = Assert.Throws<FragmentaryException>(() => validator.ValidateUriFragmentary(path, Schema, "Нет", "1"));
             Assert.Equal("Неверно указано наименование элемента.", wrong.Message);
             Assert.Throws<FragmentaryException>(() => validator.ValidateByteFragmentary(Bytes(ThreeDocs), "in.xml", Schema, "Док", "4"));
+
+            var utf8 = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + ThreeDocs);
+            Assert.Equal("/Файл[1]/Док[2]/@Код", FirstErrorPath(Protocol(validator.ValidateByteFragmentary(utf8, "in.xml", Schema, "Док", "2"))));
+            var escaped = Bytes("<Файл><Док Код=\"01\"/><Док Код=\"&lt;&amp;&quot;\"/></Файл>");
+            Assert.Equal("/Файл[1]/Док[2]/@Код", FirstErrorPath(Protocol(validator.ValidateByteFragmentary(escaped, "in.xml", Schema, "Док", "2"))));
         }
 
         [Fact]
@@ -92,6 +104,7 @@ namespace Mellano.VSAX3.Tests
             Assert.False(validator.IsValid);
             Assert.Equal("0", Protocol(validator.ValidateByteExtended(Bytes(Good), "in.xml", Schema, data)).GetAttribute("КолОш"));
             Assert.True(validator.IsValid);
+            Assert.Equal("0", Protocol(validator.ValidateByteExtended(Bytes(Good), "in.xml", Schema, "")).GetAttribute("КолОш"));
         }
 
         [Fact]

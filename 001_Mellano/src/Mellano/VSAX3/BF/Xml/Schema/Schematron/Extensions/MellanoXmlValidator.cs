@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
+using System.Security;
 using System.Text;
 using System.Xml;
 using System.Xml.Schema;
@@ -45,6 +46,8 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
         {
             if (!File.Exists(xml))
                 throw new Exception(VSAX3.Properties.Resources.WrongPathToXml);
+            // Путь к схеме меняет текущую папку процесса, поэтому относительный путь разрешается до этого.
+            xml = Path.GetFullPath(xml);
             var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)CreateValidatorSettings(xsd));
             using (var stream = File.OpenRead(xml))
             {
@@ -67,6 +70,8 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
         {
             if (!File.Exists(xml))
                 throw new Exception(VSAX3.Properties.Resources.WrongPathToXml);
+            // Путь к схеме меняет текущую папку процесса, поэтому относительный путь разрешается до этого.
+            xml = Path.GetFullPath(xml);
             var settings = CreateValidatorSettings(xsd);
             settings.ElementName = fragmentName;
             settings.ElementNum = Convert.ToInt32(fragmentId);
@@ -92,6 +97,8 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
         {
             if (!File.Exists(xml))
                 throw new Exception(VSAX3.Properties.Resources.WrongPathToXml);
+            // Путь к схеме меняет текущую папку процесса, поэтому относительный путь разрешается до этого.
+            xml = Path.GetFullPath(xml);
             var settings = CreateValidatorSettings(xsd);
 
             var d = System.IO.Path.Combine(
@@ -175,7 +182,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
         {
             var settings = CreateValidatorSettings(xsd);
             settings.DirsCheck = !string.IsNullOrEmpty(dirs);
-            settings.DataDirectory = new Uri(dirs);
+            if (settings.DirsCheck) settings.DataDirectory = new Uri(dirs);
             var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)settings);
             using (var stream = new MemoryStream(xml))
             {
@@ -534,6 +541,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
             var xmlTextReader = new XmlTextReader(osmXml);
             xmlTextReader.XmlResolver = null;
             StringBuilder sb = new StringBuilder();
+            var encoding = Encoding.UTF8;
 
             if (xmlTextReader.NameTable != null)
             {
@@ -552,7 +560,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                                     sb.Append("<" + xmlTextReader.Name);
                                     while (xmlTextReader.MoveToNextAttribute())
                                     {
-                                        sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, xmlTextReader.Value));
+                                        sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, SecurityElement.Escape(xmlTextReader.Value)));
                                     }
                                     sb.Append(isEmpty ? "/>\n" : ">\n");
                                 }
@@ -576,7 +584,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                                                 sb.Append("<" + xmlTextReader.Name);
                                                 while (xmlTextReader.MoveToNextAttribute())
                                                 {
-                                                    sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, xmlTextReader.Value));
+                                                    sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, SecurityElement.Escape(xmlTextReader.Value)));
                                                 }
                                                 sb.Append(isEmpty ? "/>\n" : ">\n");
                                             }
@@ -599,7 +607,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                                             var isEmpty = xmlTextReader.IsEmptyElement;
                                             while (xmlTextReader.MoveToNextAttribute())
                                             {
-                                                sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, xmlTextReader.Value));
+                                                sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, SecurityElement.Escape(xmlTextReader.Value)));
                                             }
                                             if (isEmpty)
                                             {
@@ -637,7 +645,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                                             sb.Append("<" + xmlTextReader.Name);
                                             while (xmlTextReader.MoveToNextAttribute())
                                             {
-                                                sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, xmlTextReader.Value));
+                                                sb.Append(string.Format(" {0}= \"{1}\"", xmlTextReader.Name, SecurityElement.Escape(xmlTextReader.Value)));
                                             }
                                             sb.Append(isEmpty ? "/>\n" : ">\n");
                                         }
@@ -650,7 +658,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                             }
                             break;
                         case XmlNodeType.Text:
-                            if (iter == iterationValue) sb.Append(xmlTextReader.Value);
+                            if (iter == iterationValue) sb.Append(SecurityElement.Escape(xmlTextReader.Value));
                             break;
                         case XmlNodeType.CDATA:
                             if (iter == iterationValue) sb.Append(string.Format("<![CDATA[{0}]]>", xmlTextReader.Value));
@@ -662,6 +670,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                             if (iter == iterationValue) sb.Append(string.Format("<!--{0}--> \n", xmlTextReader.Value));
                             break;
                         case XmlNodeType.XmlDeclaration:
+                            encoding = xmlTextReader.Encoding;
                             sb.Append(string.Format("<?{0} {1}?> \n", xmlTextReader.Name, xmlTextReader.Value));
                             break;
                         case XmlNodeType.DocumentType:
@@ -714,13 +723,14 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                 throw new FragmentaryException("Неверно указан порядковый номер элемента.");
             }
             var res = sb.ToString();
-            return new MemoryStream(Encoding.GetEncoding(1251).GetBytes(res));
+            return new MemoryStream(encoding.GetBytes(res));
         }
         #endregion
         private MellanoXmlValidatorSettings CreateValidatorSettings(string xsd)
         {
-            Directory.SetCurrentDirectory(Path.GetDirectoryName(xsd));
             if (!File.Exists(xsd)) throw new Exception(Resources.WrongPathToXsd);
+            xsd = Path.GetFullPath(xsd);
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(xsd));
             var schemaSet = new XmlSchemaSet
             {
                 XmlResolver = new XmlUrlResolver()
