@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Xsl;
 using Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions;
+using Mellano.VSAX3.BL.Functions;
 using Mellano.VSAX3.BL.Xml.Schema.Schematron;
 using Mellano.VSAX3.Contract.Xml.Schema;
 using Xunit;
@@ -97,6 +98,25 @@ namespace Mellano.VSAX3.Tests
             var error = Assert.Single(TestFolder.Run(TestFolder.TestXml, input, Rules, folder.FilePath("out.xml"), "1", "0"));
 
             Assert.Equal("0400400001", error.GetAttribute("errorcode"));
+        }
+
+        private sealed class FailingFunctions : EvreniaFunctions
+        {
+            public override string getFileName()
+            {
+                throw new IOException("Диск недоступен");
+            }
+        }
+
+        [Fact]
+        public void AFailingRuleFunctionFailsTheCheck()
+        {
+            var settings = Settings(Rules, EValidateType.FormatAndLogic);
+            settings.Functions = new FailingFunctions();
+
+            var error = Assert.ThrowsAny<Exception>(() => new MellanoXmlValidator(settings)
+                .Validate(Tuple.Create(System.Text.Encoding.UTF8.GetBytes("<Файл ИдФайл=\"in\"><Док Код=\"01\" Сумма=\"1\"/></Файл>"), "in")));
+            Assert.IsType<IOException>(error.GetBaseException());
         }
 
         [Fact]

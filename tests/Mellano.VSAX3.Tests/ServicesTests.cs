@@ -86,16 +86,19 @@ namespace Mellano.VSAX3.Tests
             var settings = new RulesReaderSettings(Tuple.Create("http://www.evreniaware.ru/schematron-extensions", (object)new EvreniaFunctions()))
             {
                 Settings = RulesTests.Settings(Path.Combine(TestFolder.Data, "rules.xsd"), EValidateType.Format).Settings,
-                ShouldCancel = () => false
+                ShouldCancel = () => false,
+                ErrorsLimit = 3
             };
             var reported = new List<string>();
             settings.ValidationEventHandler += (sender, e) => reported.Add(e.XPath + e.Exception.XPath);
             settings.ValidationEventHandlerLogic += (sender, e) => reported.Add(e.ErrorCode + " " + e.Exception.XPath);
 
-            using (var reader = new RulesReader(Text("<Файл ИдФайл=\"\"><Док Код=\"99\"/><Док Код=\"01\" Сумма=\"0\"/></Файл>"), settings))
-                while (reader.Read()) { }
+            for (var run = 0; run < 2; run++)
+                using (var reader = new RulesReader(Text("<Файл ИдФайл=\"\"><Док Код=\"99\"/><Док Код=\"01\" Сумма=\"0\"/><Док Код=\"01\" Сумма=\"0\"/></Файл>"), settings))
+                    while (reader.Read()) { }
 
-            Assert.Equal(new[] { "/Файл[1]/Док[1]/@Код", "0400400002 /Файл[1]/Док[2]/@Сумма" }, reported);
+            var once = new[] { "/Файл[1]/Док[1]/@Код", "0400400002 /Файл[1]/Док[2]/@Сумма", "0400400002 /Файл[1]/Док[3]/@Сумма" };
+            Assert.Equal(once.Concat(once), reported);
         }
     }
 }

@@ -66,8 +66,9 @@ namespace Mellano.VSAX3.Tests
             var errors = TestFolder.Run(TestFolder.TestXml, input, TestFolder.Data + "/+", folder.FilePath("out.xml"), "100", "0",
                 "urn:a;a.xsd;urn:b;b.xsd");
 
-            Assert.Equal(new[] { "/Файл[1]/@Версия", "/Файл[1]/Док[1]/@Сумма" },
+            Assert.Equal(new[] { "/Файл[1]/@Версия", "/Файл[1]/Док[1]/@Сумма", "/Файл[1]/Док[1]" },
                 System.Array.ConvertAll(errors, e => e.GetAttribute("xpath")));
+            Assert.Equal("Сумма должна быть больше нуля", errors[2].GetAttribute("message"));
         }
     }
 }

@@ -110,10 +110,11 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
 
         public override bool Read()
         {
+            var eof = EOF;
             bool read = base.Read();
-            // ValidateLogic runs when EOF is seen after a read; it needs the whole stream, which
+            // ValidateLogic runs once, when a read reaches EOF; it needs the whole stream, which
             // it rereads from the start.
-            if (EOF)
+            if (EOF && !eof)
                 ValidateLogic();
             return read;
         }
@@ -144,6 +145,7 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
                         var xmlValidatingReader = new CancellableXmlValidatingReader(XmlContent, Settings);
                         var xsl = new XslCompiledTransform();
                         var errcounter = 0;
+                        var limitReached = false;
                         // Each xsl:message counts as one error; when the count reaches a non-zero
                         // ErrorsLimit the throw stops the transform, so a limit of 0 means no
                         // limit.
@@ -151,11 +153,11 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
                                                                                            {
                                                                                                if (Settings.ShouldCancel()) throw new Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions.ValidationCancelledException("Произошла остановка программы по требованию администратора.");
                                                                                                if (errcounter == Settings.ErrorsLimit && Settings.ErrorsLimit != 0)
-                                                                                               { throw new Exception(); }
+                                                                                               { limitReached = true; throw new Exception(); }
                                                                                                errcounter++;
                                                                                            };
-                        // The handler is added to the shared argument list on every pass and never
-                        // removed, so handlers pile up across schemas and repeated calls.
+                        // The handler is added to the shared argument list for this pass only and
+                        // removed after the transform, so it counts this schema's messages alone.
                         Settings.XsltArgumentList.XsltMessageEncountered += methodName;
                         xsl.Load(target, Settings.XsltSettings, Settings.XmlUrlResolver);
 
@@ -166,15 +168,21 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
                         using (var resultWriter = XmlWriter.Create(xslTargetStream, new XmlWriterSettings()))
                         {
                             resultWriter.WriteStartElement("Errors");
-                            // Cancellation and the limit stop the transform by throwing;
-                            // swallowing it keeps the partial output, and the Errors element is
-                            // still closed so the result stays well formed.
+                            // The limit stops the transform by throwing; swallowing that keeps the
+                            // partial output, and the Errors element is still closed so the result
+                            // stays well formed. A cancellation or a real failure goes to the caller.
                             try
                             {
                                 xsl.Transform(xmlValidatingReader, Settings.XsltArgumentList, resultWriter);
                             }
                             catch (Exception)
-                            { }
+                            {
+                                if (!limitReached) throw;
+                            }
+                            finally
+                            {
+                                Settings.XsltArgumentList.XsltMessageEncountered -= methodName;
+                            }
 
                             resultWriter.WriteEndElement();
                         }
@@ -186,9 +194,10 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
                         GC.Collect();
                     }
                     oSchErrs = SerializeSchematronErrors.ParseXmlErrors<VErrors>(xslTargetStream);
-                    // Returning here skips any remaining rule schemas, not just the current one.
-                    if (oSchErrs == null) return;
-                    if (oSchErrs.Errors == null) return;
+                    // A schema whose rules give no errors is passed over; the remaining rule
+                    // schemas are still checked.
+                    if (oSchErrs == null) continue;
+                    if (oSchErrs.Errors == null) continue;
 
                     foreach (var err in oSchErrs.Errors)
                     {
