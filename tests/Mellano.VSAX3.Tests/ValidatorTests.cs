@@ -138,6 +138,16 @@ namespace Mellano.VSAX3.Tests
         }
 
         [Fact]
+        public void ReadErrorAfterASchemaErrorIsReported()
+        {
+            var result = new MellanoXmlValidator(RulesTests.Settings(Schema, EValidateType.Format))
+                .Validate(Tuple.Create(Bytes("<Файл><Док Код=\"99\"/><Док Код=\"01\"></Файл>"), "in"));
+
+            Assert.False(result.IsSuccess);
+            Assert.Equal(2, result.Errors.Count);
+        }
+
+        [Fact]
         public void ShouldCancelStopsTheCheck()
         {
             var settings = RulesTests.Settings(Schema, EValidateType.FormatAndLogic);

@@ -84,8 +84,8 @@ namespace Mellano.VSAX3.BL.Xml.Schema
             catch (Exception ex)
             {
                 // Any exception, including cancellation or an error rethrown by OnValidationError,
-                // ends reading as if the document were finished.
-                return false;
+                // goes to the caller, so a stopped read is not taken for the end of the document.
+                throw;
             }
         }
 
