@@ -38,7 +38,7 @@ namespace Mellano.VSAX3.Tests
         public void SchemaInfoServiceGivesTheAnnotationsOfTheElement()
         {
             var settings = RulesTests.Settings(Path.Combine(TestFolder.Data, "rules.xsd"), EValidateType.Format).Settings;
-            using (var reader = XmlReader.Create(Text("<Файл><Док Код=\"01\"/></Файл>"), settings))
+            using (var reader = XmlReader.Create(Text("<Файл><Док Код=\"01\" Сумма=\"1\"/></Файл>"), settings))
             {
                 reader.MoveToContent();
                 Assert.StartsWith("<sch:pattern", SchemaInfoService.GetAppInfo(reader.SchemaInfo)[1]);
@@ -48,6 +48,9 @@ namespace Mellano.VSAX3.Tests
                 Assert.Equal("Док", reader.Name);
                 Assert.Null(SchemaInfoService.GetAppInfo(reader.SchemaInfo));
                 Assert.Null(SchemaInfoService.GetDocumentation(reader.SchemaInfo));
+
+                reader.MoveToAttribute("Сумма");
+                Assert.Equal(new List<string> { "Сумма документа" }, SchemaInfoService.GetDocumentation(reader.SchemaInfo));
             }
         }
 

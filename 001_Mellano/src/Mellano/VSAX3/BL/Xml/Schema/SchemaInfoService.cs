@@ -47,24 +47,20 @@ namespace Mellano.VSAX3.BL.Xml.Schema
         }
 
         /// <summary>
-        /// Stops at the first missing link: if the element has no schema type, the attribute's
-        /// annotations are never looked at, even when an attribute is present.
+        /// On an element the element's and its type's annotations are collected, on an attribute
+        /// the attribute's and its type's; a missing link only skips its own annotations.
         /// </summary>
         public static XmlSchemaObjectCollection GetAnnotations(IXmlSchemaInfo info)
         {
             XmlSchemaObjectCollection collection = null;
-            if (info.SchemaElement == null)
+            if (info.SchemaElement != null)
             {
-                return collection;
+                Combine(ref collection, info.SchemaElement.Annotation);
+                if (info.SchemaElement.ElementSchemaType != null)
+                {
+                    Combine(ref collection, info.SchemaElement.ElementSchemaType.Annotation);
+                }
             }
-
-            Combine(ref collection, info.SchemaElement.Annotation);
-            if (info.SchemaElement.ElementSchemaType == null)
-            {
-                return collection;
-            }
-
-            Combine(ref collection, info.SchemaElement.ElementSchemaType.Annotation);
 
             if (info.SchemaAttribute == null)
             {
