@@ -47,9 +47,10 @@ namespace testxml
             bool ErrorOptimization = args[4] == "1";
 
             config.Save(OutXml + ".net");
+            Tuple<Stream, string> input = null;
             try
             {
-                Tuple<Stream, string> input = new Tuple<Stream, string>(new FileStream(XmlCatalog, FileMode.Open, FileAccess.Read), Path.GetFileNameWithoutExtension(XmlCatalog));
+                input = new Tuple<Stream, string>(new FileStream(XmlCatalog, FileMode.Open, FileAccess.Read), Path.GetFileNameWithoutExtension(XmlCatalog));
                 XmlSchemaSet schemas = new XmlSchemaSet();
 
                 // In directory mode args[5] holds namespace;file pairs, so "urn:a;a.xsd" adds
@@ -130,6 +131,10 @@ namespace testxml
 
 
                 config.ChildNodes[1].AppendChild(error);
+            }
+            finally
+            {
+                if (input != null) input.Item1.Close();
             }
             config.Save(OutXml);
         }

@@ -23,14 +23,16 @@ namespace VSAX3.StaticTest
             // Throws before the try block on a missing, non-numeric or out-of-range value (above
             // 65535), so no result file is written then.
             UInt16 countEr = UInt16.Parse(args[3]); // количество ошибок
-            // Only the exact string "1" selects FOFF; any other value selects SIAS.
+            // Only the exact string "1" selects SaxSchematronUsch (FOFF); any other value selects
+            // MellanoSax (SIAS).
             Boolean Mode = args[4] == "1"; // FOFF SIAS(default)
             // An empty report is saved next to the result path with a ".net" suffix before any
             // argument or file is touched by validation.
             doc.Save(pathResult + ".net");
+            FileStream instream = null;
             try
             {
-                FileStream instream = new FileStream(pathTsest, FileMode.Open, FileAccess.Read);
+                instream = new FileStream(pathTsest, FileMode.Open, FileAccess.Read);
                 XmlSchemaSet xsdcol = new XmlSchemaSet();
                 xsdcol.Add("", pathSchema);                               
                 MellanoXmlValidatingReader vr = new MellanoXmlValidatingReader();
@@ -73,6 +75,10 @@ namespace VSAX3.StaticTest
                 error.Attributes.Append(doc.CreateAttribute("stacktrace"));
                 error.Attributes["stacktrace"].Value = ex.StackTrace;
                 doc.ChildNodes[1].AppendChild(error);
+            }
+            finally
+            {
+                if (instream != null) instream.Close();
             }
             // Reached on both paths, so the result file holds either the error list or one
             // fatalerror element.
