@@ -48,7 +48,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                 throw new Exception(VSAX3.Properties.Resources.WrongPathToXml);
             // Путь к схеме меняет текущую папку процесса, поэтому относительный путь разрешается до этого.
             xml = Path.GetFullPath(xml);
-            var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)CreateValidatorSettings(xsd));
+            var validate = new MellanoXmlValidator(CreateValidatorSettings(xsd));
             using (var stream = File.OpenRead(xml))
             {
                 var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(stream.Name);
@@ -75,7 +75,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
             var settings = CreateValidatorSettings(xsd);
             settings.ElementName = fragmentName;
             settings.ElementNum = Convert.ToInt32(fragmentId);
-            var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)settings);
+            var validate = new MellanoXmlValidator(settings);
             using (var stream = File.OpenRead(xml))
             {
                 var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(stream.Name);
@@ -101,23 +101,21 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
             xml = Path.GetFullPath(xml);
             var settings = CreateValidatorSettings(xsd);
 
-            var d = System.IO.Path.Combine(
+            var appDataDir = System.IO.Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
                 , VSAX3.Properties.Resources.AppDataDir);
             if (string.IsNullOrEmpty(dirs))
             {
-                if (Directory.Exists(d))
+                if (Directory.Exists(appDataDir))
                 {
-                    dirs = d;
+                    dirs = appDataDir;
                 }
             }
             settings.DirsCheck = !string.IsNullOrEmpty(dirs);
             settings.DataDirectory = string.IsNullOrEmpty(dirs)
-                ? new Uri(System.IO.Path.Combine(
-                    Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
-                    , VSAX3.Properties.Resources.AppDataDir))
+                ? new Uri(appDataDir)
                 : new Uri(dirs);
-            var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)settings);
+            var validate = new MellanoXmlValidator(settings);
             using (var stream = File.OpenRead(xml))
             {
                 var fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(stream.Name);
@@ -137,7 +135,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
         [ComVisible(true)]
         public string ValidateByte(byte[] xml, string xmlName, string xsd)
         {
-            var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)CreateValidatorSettings(xsd));
+            var validate = new MellanoXmlValidator(CreateValidatorSettings(xsd));
             using (var stream = new MemoryStream(xml))
             {
                 var fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(xmlName);
@@ -160,7 +158,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
             var settings = CreateValidatorSettings(xsd);
             settings.ElementName = fragmentName;
             settings.ElementNum = Convert.ToInt32(fragmentId);
-            var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)settings);
+            var validate = new MellanoXmlValidator(settings);
             using (var stream = new MemoryStream(xml))
             {
                 var fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(xmlName);
@@ -183,7 +181,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
             var settings = CreateValidatorSettings(xsd);
             settings.DirsCheck = !string.IsNullOrEmpty(dirs);
             if (settings.DirsCheck) settings.DataDirectory = new Uri(dirs);
-            var validate = new MellanoXmlValidator((MellanoXmlValidatorSettings)settings);
+            var validate = new MellanoXmlValidator(settings);
             using (var stream = new MemoryStream(xml))
             {
                 var fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(xmlName);
@@ -295,7 +293,7 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                     _settings.Functions.DataDirectory = _settings.DataDirectory.LocalPath;
                     _settings.Functions.DirsCheck = _settings.DirsCheck;
                 }
-                var extensionObject = _settings.Functions != null ? _settings.Functions : (object)new EvreniaFunctions()
+                var extensionObject = _settings.Functions != null ? _settings.Functions : new EvreniaFunctions()
                 {
                     XmlFileName = pXmlContent.Item2,
                     DataDirectory = _settings.DataDirectory.LocalPath,
@@ -457,12 +455,12 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                         }
                         break;
                     case EValidateType.Format:
-                        var f = new XmlReaderSettings()
+                        var formatSettings = new XmlReaderSettings()
                         {
                             Schemas = xmlValidatingReaderSettings.Settings.Schemas,
                             ValidationType = ValidationType.Schema
                         };
-                        using (var xmlValidate = XmlReader.Create(pXmlContent.Item1, f))
+                        using (var xmlValidate = XmlReader.Create(pXmlContent.Item1, formatSettings))
                         {
                             try
                             {
@@ -531,14 +529,13 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
             return result;
         }
         #region NEW
-        public Stream FragmentaryCheck(Stream xmlpath)
+        public Stream FragmentaryCheck(Stream xmlStream)
         {
-            Stream osmXml = xmlpath;
             var tagNameValue = _settings.ElementName;
             var iterationValue = _settings.ElementNum;
             var iter = 0;
             var DepthIter = 0;
-            var xmlTextReader = new XmlTextReader(osmXml);
+            var xmlTextReader = new XmlTextReader(xmlStream);
             xmlTextReader.XmlResolver = null;
             StringBuilder sb = new StringBuilder();
             var encoding = Encoding.UTF8;
@@ -738,17 +735,11 @@ namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
                     Credentials = CredentialCache.DefaultCredentials
                 }
             };
-            var importSchema = new XmlSchema();
             XmlSchema schema;
             using (var schemaReader = new XmlTextReader(xsd) { XmlResolver = null })
             {
                 schema = XmlSchema.Read(schemaReader, null);
             }
-            var include = new XmlSchemaInclude
-            {
-                Schema = schema
-            };
-            importSchema.Includes.Add(include);
             schemaSet.Add(schema.TargetNamespace, xsd);
             schemaSet.Add(null, xsd);
             schemaSet.Compile();
