@@ -130,10 +130,10 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
             foreach (var schema in schematronSchemas)
                 using (var xslTargetStream = new MemoryStream())
                 {
-                    var lc = 0;
+                    var lineNumber = 0;
                     // The rule set output carries no position, so every rule error is reported at
                     // the document's first content node.
-                    var lp = 0; //Схематрон хуёвый, обработка слетает на самом первом элементе - запоминаем позицию для его обработки
+                    var linePosition = 0; //Схематрон хуёвый, обработка слетает на самом первом элементе - запоминаем позицию для его обработки
                     VErrors oSchErrs; //Результат обработки схематрона в объектном виде
 
                     using (var xslSource = SchSchemaService.CreateFrom(schema, Settings.XsltSettings))
@@ -149,7 +149,7 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
                         // Each xsl:message counts as one error; when the count reaches a non-zero
                         // ErrorsLimit the throw stops the transform, so a limit of 0 means no
                         // limit.
-                        System.Xml.Xsl.XsltMessageEncounteredEventHandler methodName = delegate
+                        System.Xml.Xsl.XsltMessageEncounteredEventHandler messageHandler = delegate
                                                                                            {
                                                                                                if (Settings.ShouldCancel()) throw new Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions.ValidationCancelledException("Произошла остановка программы по требованию администратора.");
                                                                                                if (errcounter == Settings.ErrorsLimit && Settings.ErrorsLimit != 0)
@@ -158,12 +158,12 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
                                                                                            };
                         // The handler is added to the shared argument list for this pass only and
                         // removed after the transform, so it counts this schema's messages alone.
-                        Settings.XsltArgumentList.XsltMessageEncountered += methodName;
+                        Settings.XsltArgumentList.XsltMessageEncountered += messageHandler;
                         xsl.Load(target, Settings.XsltSettings, Settings.XmlUrlResolver);
 
                         xmlValidatingReader.MoveToContent();
-                        lc = xmlValidatingReader.LineNumber;
-                        lp = xmlValidatingReader.LinePosition;
+                        lineNumber = xmlValidatingReader.LineNumber;
+                        linePosition = xmlValidatingReader.LinePosition;
 
                         using (var resultWriter = XmlWriter.Create(xslTargetStream, new XmlWriterSettings()))
                         {
@@ -181,14 +181,12 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
                             }
                             finally
                             {
-                                Settings.XsltArgumentList.XsltMessageEncountered -= methodName;
+                                Settings.XsltArgumentList.XsltMessageEncountered -= messageHandler;
                             }
 
                             resultWriter.WriteEndElement();
                         }
 
-                        xslTargetStream.Position = 0;
-                        new StreamReader(xslTargetStream).ReadToEnd();
                         xslTargetStream.Position = 0;
 
                         GC.Collect();
@@ -201,7 +199,7 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
 
                     foreach (var err in oSchErrs.Errors)
                     {
-                        XmlSchemaValidationException schematronEx = new XmlSchemaValidationException(err.Text, null, lc, lp, err.Name, err.Value, err.XPath);
+                        XmlSchemaValidationException schematronEx = new XmlSchemaValidationException(err.Text, null, lineNumber, linePosition, err.Name, err.Value, err.XPath);
 
                         ValidationEventArgs eventArgs = new ValidationEventArgs(XmlSeverityType.Error, schematronEx) { CriticalCode = err.CriticalCode, ErrorCode = err.ErrorCode, IdDocName = err.IdDocName, IdDocValue = err.IdDocValue };
                         Settings.OnValidationError(this, eventArgs);
@@ -215,24 +213,24 @@ namespace Mellano.VSAX3.BL.Xml.Schema.Schematron.Extensions
         /// </summary>
         private static bool HasLogicControl(XmlSchemaObject schema)
         {
-            var found1 = false;
-            var found2 = false;
+            var schematronFound = false;
+            var extensionsFound = false;
             foreach (var ns in schema.Namespaces.ToArray())
             {
                 if (ns.Namespace == "http://purl.oclc.org/dsdl/schematron")
                 {
-                    found1 = true; //встретился namespace схематрона
+                    schematronFound = true; //встретился namespace схематрона
                     continue;
                 }
                    
                 if (ns.Namespace == "http://www.evreniaware.ru/schematron-extensions")
                 {
-                    found2 = true; //встретился namespace наших функций
+                    extensionsFound = true; //встретился namespace наших функций
                     continue;
                 }
             }
 
-            return found1 && found2;
+            return schematronFound && extensionsFound;
         }
 
         public new void Dispose()
