@@ -11,9 +11,9 @@ namespace Mellano.VSAX3.BL.Xml.Schema
     [SuppressMessage("ReSharper", "InconsistentNaming")]
     internal class CancellableXmlValidatingReader : System.Xml.XmlTextReader
     {
-        private XmlValidatingReaderSettings settings = new XmlValidatingReaderSettings();
-        public CancellableXmlValidatingReader(Stream xmlReader, XmlValidatingReaderSettings _settings)
-            : base(xmlReader)
+        private XmlValidatingReaderSettings settings;
+        public CancellableXmlValidatingReader(Stream xmlContent, XmlValidatingReaderSettings _settings)
+            : base(xmlContent)
         {
             settings = _settings;
         }

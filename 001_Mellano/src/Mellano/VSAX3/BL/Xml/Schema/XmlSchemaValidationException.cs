@@ -139,7 +139,7 @@ namespace Mellano.VSAX3.BL.Xml.Schema
                         ErrorMessage = message + (string.IsNullOrEmpty(innerMessage) ? "" : " " + innerMessage);
                     }
                 }
-                catch (Exception exe)
+                catch (Exception)
                 { }
 
                 // An empty composed message falls back to the framework text so a caller never

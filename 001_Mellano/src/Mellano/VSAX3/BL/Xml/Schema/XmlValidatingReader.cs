@@ -45,48 +45,38 @@ namespace Mellano.VSAX3.BL.Xml.Schema
 
         public override bool Read()
         {
+            // Checked before each node so a cancel request stops parsing without waiting for
+            // the next error.
+            if (ValidatingSettings.ShouldCancel())
+                throw new Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions.ValidationCancelledException("Произошла остановка программы по требованию администратора.");
 
-            try
+            bool read;
+
+            // With AllowXPath the base reader tracks the path used for XPath; otherwise the
+            // wrapped reader is read directly and XPath is not maintained.
+            if (ValidatingSettings.AllowXPath)
+                read = base.Read();
+            else
+                read = XmlReader.Read();
+
+            if (_errors.Value.Count != 0)
             {
-                // Checked before each node so a cancel request stops parsing without waiting for
-                // the next error.
+                // Checked again so a cancel request made while errors were queued drops them
+                // instead of reporting them.
                 if (ValidatingSettings.ShouldCancel())
                     throw new Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions.ValidationCancelledException("Произошла остановка программы по требованию администратора.");
 
-                bool read;
-
-                // With AllowXPath the base reader tracks the path used for XPath; otherwise the
-                // wrapped reader is read directly and XPath is not maintained.
-                if (ValidatingSettings.AllowXPath)
-                    read = base.Read();
-                else
-                    read = XmlReader.Read();
-
-                if (_errors.Value.Count != 0)
+                foreach (var e in _errors.Value)
                 {
-                    // Checked again so a cancel request made while errors were queued drops them
-                    // instead of reporting them.
-                    if (ValidatingSettings.ShouldCancel())
-                        throw new Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions.ValidationCancelledException("Произошла остановка программы по требованию администратора.");
-
-                    foreach (var e in _errors.Value)
-                    {
-                        // Every queued error gets the path of the current node, overwriting any
-                        // path set when it was queued.
-                        e.XPath = XPath;
-                        ValidatingSettings.OnValidationError(this, e);
-                    }
-                    // Cleared after reporting so each error is delivered once.
-                    _errors.Value.Clear();
+                    // Every queued error gets the path of the current node, overwriting any
+                    // path set when it was queued.
+                    e.XPath = XPath;
+                    ValidatingSettings.OnValidationError(this, e);
                 }
-                return read;
+                // Cleared after reporting so each error is delivered once.
+                _errors.Value.Clear();
             }
-            catch (Exception ex)
-            {
-                // Any exception, including cancellation or an error rethrown by OnValidationError,
-                // goes to the caller, so a stopped read is not taken for the end of the document.
-                throw;
-            }
+            return read;
         }
 
         private static void GetValuesFromXmlReader(XmlReader reader, out string name, out string value, out string localxpath)
