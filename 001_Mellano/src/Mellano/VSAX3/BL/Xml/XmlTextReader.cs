@@ -273,8 +273,8 @@ namespace Mellano.VSAX3.BL.Xml
                     // Both builders are rebuilt from the stack for every start element.
                     _builderPath.Clear();
                     _builderXPath.Clear();
-                    _allocatorPath.Push(Name);
-                    var _reverse = _allocatorPath.Reverse().ToArray();
+                    _stackPath.Push(Name);
+                    var _reverse = _stackPath.Reverse().ToArray();
 
                     _lastCount = _presCount;
                     _presCount = _reverse.Length;
@@ -307,17 +307,17 @@ namespace Mellano.VSAX3.BL.Xml
                     // stack matching the open elements.
                     if (XmlReader.IsEmptyElement)
                     {
-                        _allocatorPath.Pop();
+                        _stackPath.Pop();
                     }
                     break;
                 }
                 case XmlNodeType.EndElement:
                 {
                     _builderPath.Clear();
-                    _builderPath.AppendFormat("{0}/", string.Join("/", _allocatorPath.Reverse()));
+                    _builderPath.AppendFormat("{0}/", string.Join("/", _stackPath.Reverse()));
 
                     _lastCount = _presCount;
-                    _presCount = _allocatorPath.LongCount();
+                    _presCount = _stackPath.LongCount();
 
                     
                     // The depth shrank, so this end tag closes a deeper level: its last XPath step
@@ -326,25 +326,25 @@ namespace Mellano.VSAX3.BL.Xml
                     {
                         var _currentXPath = XPath;
                         var _point = _currentXPath.LastIndexOf("/", System.StringComparison.Ordinal);
-                        var _lenght = _currentXPath.LastIndexOf("]", System.StringComparison.Ordinal) + 1 - _point;
-                        if (_point != 0 && _lenght != 0)
+                        var _length = _currentXPath.LastIndexOf("]", System.StringComparison.Ordinal) + 1 - _point;
+                        if (_point != 0 && _length != 0)
                         {
-                            _builderXPath.Remove(_point, _lenght);
+                            _builderXPath.Remove(_point, _length);
                         }
 
                         // Keys deeper than the current depth belong to a closed subtree; removing
                         // them restarts numbering at [1] when the same names appear under a new
                         // parent.
-                        var _removedPathEnumarate = from _path in _dictionaryXPath.Keys
-                                                    where _path.Split(new[] {'/'},System.StringSplitOptions.RemoveEmptyEntries).Count() > _presCount
-                                                    select _path;
+                        var _removedPaths = from _path in _dictionaryXPath.Keys
+                                            where _path.Split(new[] {'/'},System.StringSplitOptions.RemoveEmptyEntries).Count() > _presCount
+                                            select _path;
 
-                        foreach (var _removedpath in _removedPathEnumarate.ToArray())
+                        foreach (var _removedpath in _removedPaths.ToArray())
                         {
                             _dictionaryXPath.Remove(_removedpath);
                         }
                     }
-                    _allocatorPath.Pop();
+                    _stackPath.Pop();
                     break;
                 }
             }
@@ -382,7 +382,7 @@ namespace Mellano.VSAX3.BL.Xml
         /// <summary>
         /// Stack for path to XML element.
         /// </summary>
-        private readonly Stack<string> _allocatorPath = new Stack<string>();
+        private readonly Stack<string> _stackPath = new Stack<string>();
 
         /// <summary>
         /// Dictionary for counts of XML elements
