@@ -174,13 +174,11 @@ namespace Mellano.VSAX3.BL.Xsl
             // directory; if it is missing, ReadAllBytes throws before any file is written.
             string fileName = string.Format("Протокол_{0}.html", inputName);
             var outputFile = System.IO.Path.Combine(path, fileName);
-            MemoryStream transformed = new MemoryStream();
+            MemoryStream transformed;
             using (MemoryStream sourceXSL = new MemoryStream(System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Content/Протокол.xsl"))))
             {
                 using (MemoryStream sourceXML = CreateVProtocolFrom(result, inputName, Encoding.UTF8))
                 {
-                    // The MemoryStream created above is replaced here, so only the returned stream
-                    // carries the result.
                     transformed = TransformService.Transform(sourceXML, sourceXSL, new XsltSettings());
                 }
             }
@@ -200,7 +198,7 @@ namespace Mellano.VSAX3.BL.Xsl
         {
             string fileName = string.Format("Протокол_{0}.html", inputName);
             var outputFile = System.IO.Path.Combine(path, fileName);
-            MemoryStream transformed = new MemoryStream();
+            MemoryStream transformed;
             using (MemoryStream sourceXSL = new MemoryStream(System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, xslName))))
             {
                 using (MemoryStream sourceXML = new MemoryStream(System.IO.File.ReadAllBytes(result)))
