@@ -18,7 +18,7 @@ namespace testxml
     class Program
     {
         /// <summary>
-        /// Arguments are: input file with an optional "+functions file", a schema file or a
+        /// Arguments are: input file with an optional "+name for getFileName", a schema file or a
         /// directory followed by '+', the output path, the error limit, a flag, and in directory
         /// mode a namespace-to-file list.
         /// </summary>
@@ -27,15 +27,15 @@ namespace testxml
             XmlDocument config = new XmlDocument();
             // Save writes the report in the encoding named here.
             config.LoadXml("<?xml version=\"1.0\" encoding=\"windows-1251\"?><report></report>");
-            string XmlCatalog = args[0];
-            string XmlCatalogFunctions = "";
-            // Splits at the first '+', so "a.xml+f.xml" gives input "a.xml" and functions file
-            // "f.xml". A trailing '+' leaves no functions.
-            if (XmlCatalog.Contains("+"))
+            string XmlFile = args[0];
+            string FunctionsFileName = "";
+            // Splits at the first '+', so "a.xml+f.xml" gives input "a.xml" and "f.xml" as the
+            // name that getFileName returns. A trailing '+' leaves no functions.
+            if (XmlFile.Contains("+"))
             {
-                var index = XmlCatalog.IndexOf("+");
-                XmlCatalogFunctions = XmlCatalog.Substring(index + 1);
-                XmlCatalog = XmlCatalog.Substring(0, index);
+                var index = XmlFile.IndexOf("+");
+                FunctionsFileName = XmlFile.Substring(index + 1);
+                XmlFile = XmlFile.Substring(0, index);
             }
             
             string XmlSchema = args[1];
@@ -50,7 +50,7 @@ namespace testxml
             Tuple<Stream, string> input = null;
             try
             {
-                input = new Tuple<Stream, string>(new FileStream(XmlCatalog, FileMode.Open, FileAccess.Read), Path.GetFileNameWithoutExtension(XmlCatalog));
+                input = new Tuple<Stream, string>(new FileStream(XmlFile, FileMode.Open, FileAccess.Read), Path.GetFileNameWithoutExtension(XmlFile));
                 XmlSchemaSet schemas = new XmlSchemaSet();
 
                 // In directory mode args[5] holds namespace;file pairs, so "urn:a;a.xsd" adds
@@ -79,9 +79,9 @@ namespace testxml
                 MellanoXmlValidatorSettings validatorSettings = new MellanoXmlValidatorSettings()
                 { ValidatingType = EValidateType.FormatAndLogic, ErrorsLimit = ErrorsLimit, Settings = settings };
 
-                if (XmlCatalogFunctions.Length > 0)
+                if (FunctionsFileName.Length > 0)
                 {
-                    validatorSettings.Functions = new MyEvreniaFunctions(XmlCatalogFunctions);
+                    validatorSettings.Functions = new MyEvreniaFunctions(FunctionsFileName);
                 }
 
 

@@ -17,7 +17,7 @@ namespace VSAX3.StaticTest
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<?xml version=\"1.0\" encoding=\"windows-1251\"?><report></report>");
-            String pathTsest = args[0];
+            String pathTest = args[0];
             String pathSchema = args[1];
             String pathResult = args[2];
             // Throws before the try block on a missing, non-numeric or out-of-range value (above
@@ -32,14 +32,14 @@ namespace VSAX3.StaticTest
             FileStream instream = null;
             try
             {
-                instream = new FileStream(pathTsest, FileMode.Open, FileAccess.Read);
+                instream = new FileStream(pathTest, FileMode.Open, FileAccess.Read);
                 XmlSchemaSet xsdcol = new XmlSchemaSet();
                 xsdcol.Add("", pathSchema);                               
                 MellanoXmlValidatingReader vr = new MellanoXmlValidatingReader();
                 vr.ValidatingType = Mode ? EVsaxValidateType.SaxSchematronUsch: EVsaxValidateType.MellanoSax;
                 vr.ErrorCounter = countEr;
-                IXmlValidatingReader ivr = vr as IXmlValidatingReader;
-                ivr.Validate(instream, Path.GetFileName(pathTsest), xsdcol);
+                IXmlValidatingReader ivr = vr;
+                ivr.Validate(instream, Path.GetFileName(pathTest), xsdcol);
                 IVsaxErrorHandler er = ivr.ErrorHandler;
                
                 foreach (ErrorsStruct er1 in er.Errors)
