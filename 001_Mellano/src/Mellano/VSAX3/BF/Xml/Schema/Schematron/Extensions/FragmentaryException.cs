@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace Mellano.VSAX3.BF.Xml.Schema.Schematron.Extensions
 {
     /// <summary>
-    /// Исключение, которое • генерируется при переполнении кеша
+    /// Исключение, которое генерируется при неверно указанном фрагменте документа
     /// </summary>
     [Serializable]
     public class FragmentaryException : Exception
